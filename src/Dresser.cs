@@ -97,8 +97,7 @@ public class Dresser : MonoBehaviour {
 					}
 					break;
 				case "cloak":
-					// The cloak is looked up in category 0's items, not in the cloak category.
-					ToggleCloak(true, SetupManager.data.itemCategories[0].itemsByName[itemId]);
+					ToggleCloak(true, SetupManager.data.itemCategories[3].itemsByName[itemId]);
 					break;
 				// Any other slot name is treated as a weapon.
 				default:
