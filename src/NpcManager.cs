@@ -14,7 +14,7 @@ public class NpcManager : MonoBehaviour {
 
     public static NpcManager instance;
     public float speed = 2f;
-    public float spawnDistance = 10f;
+    private float spawnDistance = 10f;
     public int numberOfWaves;
 
     private int difficulty;
