@@ -94,7 +94,7 @@ public class DuelManager : MonoBehaviour {
                         }
 
                     foreach(PhotonPlayer p in PhotonNetwork.playerList){
-                        if(!(bool)p.customProperties["isReady"]){
+                        if(p.customProperties["isReady"] as bool? != true){
                             return;
                         }
                     }
@@ -337,8 +337,10 @@ public class DuelManager : MonoBehaviour {
         PhotonNetwork.Disconnect();
     }
 
-    protected void OnApplicationPause(){
-        PhotonNetwork.Disconnect();
-        SceneLoader.instance.LoadScene(0);
+    protected void OnApplicationPause(bool pauseStatus){
+        if(pauseStatus){
+            PhotonNetwork.Disconnect();
+            SceneLoader.instance.LoadScene(0);
+        }
     }
 }

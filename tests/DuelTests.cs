@@ -102,7 +102,12 @@ public class DuelTests {
     public void PauseDisconnectsAndLoadsTheFirstScene(){
         Engine.Frame(DuelScene.frameTime);
 
-        Engine.SendToAll("OnApplicationPause");
+        // The engine calls it with false at startup and on resume.
+        Engine.SendToAll("OnApplicationPause", false);
+        Assert.True(PhotonNetwork.connected);
+        Assert.Equal(1, SceneManager.activeSceneIndex);
+
+        Engine.SendToAll("OnApplicationPause", true);
 
         Assert.False(PhotonNetwork.connected);
         Assert.Equal(0, SceneManager.activeSceneIndex);
