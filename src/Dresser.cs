@@ -103,7 +103,7 @@ public class Dresser : MonoBehaviour {
 				default:
 					int lvl = level;
 					if(lvl == -1){
-						lvl = (int)SetupManager.data.itemCategories[0].itemsByName[itemId].level;
+						lvl = SetupManager.data.itemCategories[0].itemsByName[itemId].level;
 					}
 					// Level 6 gives effect 3, levels 4 and 5 give effect 2, and anything lower
 					// gives effect 1. For example, level 5 gives effect 2.
@@ -126,7 +126,7 @@ public class Dresser : MonoBehaviour {
 					}else{
 						// Outside the showcase, the idle animation depends on the weapon, so the
 						// weapon id must be in SetupManager.items.
-						anim.state.SetAnimation(0, ComboManager.GetIdleString((SetupManager.items[itemId])), true);
+						anim.state.SetAnimation(0, ComboManager.GetIdleString(SetupManager.items[itemId]), true);
 					}
 					break;
 			}
