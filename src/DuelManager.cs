@@ -120,8 +120,8 @@ public class DuelManager : MonoBehaviour {
                     otherTeamIsReady = false;
                 }
 
-                // If the opponent is no longer playing and this player trails with the field
-                // clear, this player can no longer catch up and is moved to Dead.
+                // If the opponent is no longer playing and this player leads with the field clear,
+                // the opponent can no longer catch up, so this player is moved to Dead.
                 if(!otherTeamIsReady && MatchmakingManager.instance.players[1].score < MatchmakingManager.instance.players[0].score && NpcManager.instance.GetNpcCount() == 0){
                     onStateChange(State.Dead);
                     break;
@@ -241,16 +241,14 @@ public class DuelManager : MonoBehaviour {
     public void CountdownStart(PhotonMessageInfo info){
         onStateChange(State.Countdown);
 
-        double timestamp = info.timestamp;
-        countDownStartTime = timestamp;
+        countDownStartTime = info.timestamp;
     }
 
     [PunRPC]
     public void GameOver(PhotonMessageInfo info){
         onStateChange(State.GameOver);
 
-        double timestamp = info.timestamp;
-        gameOverTime = timestamp;
+        gameOverTime = info.timestamp;
     }
 
     [PunRPC]
@@ -259,20 +257,20 @@ public class DuelManager : MonoBehaviour {
     }
     
     private void OnEnemyKilledReceived(EnemyKillInfo enemyKillInfo){
-        int soulBonus = SetupManager.items[(string)SetupManager.data.itemCategories[0].equippedItemId].GetStat(1);
+        int soulBonus = SetupManager.items[SetupManager.data.itemCategories[0].equippedItemId].GetStat(1);
 
         int earnedSoulBonus = enemyKillInfo.soul * soulBonus;
 
         // The difficulty bonus grows by 1% for every 2 waves, capped at 50%. For example, 40 waves
         // and soul 2 with stat 3 gives 6 × 1.2 = 7 souls.
-        float extraDifficultyBonus = (NpcManager.instance.numberOfWaves / 200f);
+        float extraDifficultyBonus = NpcManager.instance.numberOfWaves / 200f;
         if (extraDifficultyBonus > 0.5f)
         {
             extraDifficultyBonus = 0.5f;
         }
 
         extraDifficultyBonus += 1;
-        earnedSoulBonus = (int)(earnedSoulBonus * (extraDifficultyBonus));
+        earnedSoulBonus = (int)(earnedSoulBonus * extraDifficultyBonus);
 
         soulsCollected += earnedSoulBonus;
 
@@ -316,7 +314,7 @@ public class DuelManager : MonoBehaviour {
             {
                                 int opponentMastery = (int)PhotonNetwork.otherPlayers[0].customProperties["mastery"];
 
-                if (opponentMastery > (int)SetupManager.mastery)
+                if (opponentMastery > SetupManager.mastery)
                 {
                     NpcManager.instance.SetDifficulty(opponentMastery);
                 }
